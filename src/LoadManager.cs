@@ -106,20 +106,10 @@ public class LoadManager : MonoBehaviour
             return;
         }
 
-        curWallPaperLoadingState = WallPaperLoadingState.Loading;
-
-        SetLoadPanelValue(0);
-        LoadingPanel.SetActive(true);
-
-        // Stopping the sensor destroys the previous layer objects before the new ones are created.
-        Messenger.Broadcast(EventLogic.StartGravitySensor, false);
-
-
         string id;
         int screenWidth;
         int screenHeight;
-        // If parsing fails the state stays Loading and the panel stays up, so later loads are
-        // refused.
+        // A malformed parameter is refused before anything changes, so the state stays Ready.
         try
         {
             string[] paralist = param.Split('_');
@@ -132,6 +122,14 @@ public class LoadManager : MonoBehaviour
             Debug.LogError("方法LoadWallPaper参数解析失败");
             return;
         }
+
+        curWallPaperLoadingState = WallPaperLoadingState.Loading;
+
+        SetLoadPanelValue(0);
+        LoadingPanel.SetActive(true);
+
+        // Stopping the sensor destroys the previous layer objects before the new ones are created.
+        Messenger.Broadcast(EventLogic.StartGravitySensor, false);
 
 
         AppConfigManager.ScreenWidth = screenWidth;

@@ -9,6 +9,19 @@ public class WebDataRec
 }
 
 /// <summary>
+/// 壁纸列表应答
+/// </summary>
+public class WebData
+{
+    public ReturnObj returnObj;
+
+    public class ReturnObj
+    {
+        public List<Wallpaper3DData> list;
+    }
+}
+
+/// <summary>
 /// pixelX and pixelY are held as text, so callers must parse them before using them as numbers.
 /// </summary>
 public class Wallpaper3DData
