@@ -54,6 +54,11 @@ public class Player
     public void Execute(string line)
     {
         string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        if (words.Length == 0)
+        {
+            return;
+        }
+
         try
         {
             switch (words[0])

@@ -35,8 +35,6 @@ namespace UnityEngine
             this.z = z;
         }
 
-        public static Vector3 zero => new Vector3(0, 0, 0);
-
         public static Vector3 forward => new Vector3(0, 0, 1);
 
         public static Vector3 operator +(Vector3 a, Vector3 b)

@@ -79,8 +79,6 @@ namespace UnityEngine
 
         public Transform transform { get; private set; }
 
-        public GameObject gameObject => this;
-
         public bool activeSelf => active;
 
         public bool activeInHierarchy =>
