@@ -91,7 +91,7 @@ public class Player
 
                     break;
                 case "show":
-                    roots.ForEach(root => Show(root.transform, ""));
+                    roots.ForEach(root => Visit(root.transform, "", Show));
                     return;
                 default:
                     Console.WriteLine("Commands: send, click, key, tilt, wait, show");
@@ -122,7 +122,7 @@ public class Player
     private void Click(string name)
     {
         Button button = null;
-        roots.ForEach(root => Visit(root.transform, transform =>
+        roots.ForEach(root => Visit(root.transform, "", (transform, indent) =>
         {
             Button found = transform.GetComponent<Button>();
             if (transform.name == name && found != null && found.enabled)
@@ -139,30 +139,28 @@ public class Player
         button.onClick.Invoke();
     }
 
-    private static void Visit(Transform transform, Action<Transform> action)
+    /// <summary>
+    /// Calls action on each active object from transform down, with an indent of two spaces a level.
+    /// </summary>
+    private static void Visit(Transform transform, string indent, Action<Transform, string> action)
     {
         if (!transform.gameObject.activeSelf)
         {
             return;
         }
 
-        action(transform);
+        action(transform, indent);
         for (int i = 0; i < transform.childCount; i++)
         {
-            Visit(transform.GetChild(i), action);
+            Visit(transform.GetChild(i), indent + "  ", action);
         }
     }
 
     /// <summary>
-    /// Prints the active objects as the screen would show them.
+    /// Prints one active object as the screen would show it.
     /// </summary>
     private static void Show(Transform transform, string indent)
     {
-        if (!transform.gameObject.activeSelf)
-        {
-            return;
-        }
-
         string line = indent + transform.name + " at " + transform.localPosition;
         if (transform is RectTransform rect && (rect.sizeDelta.x != 0 || rect.sizeDelta.y != 0))
         {
@@ -175,9 +173,10 @@ public class Player
             line += $" texture {texture.width}x{texture.height}";
         }
 
-        if (transform.GetComponent<Text>() != null)
+        Text text = transform.GetComponent<Text>();
+        if (text != null)
         {
-            line += " text \"" + transform.GetComponent<Text>().text + "\"";
+            line += " text \"" + text.text + "\"";
         }
 
         if (transform.localRotation.w != 1)
@@ -186,10 +185,6 @@ public class Player
         }
 
         Console.WriteLine(line);
-        for (int i = 0; i < transform.childCount; i++)
-        {
-            Show(transform.GetChild(i), indent + "  ");
-        }
     }
 
     /// <summary>
