@@ -29,14 +29,14 @@ public class XorEncyptStream : FileStream
 
     public override void Write(byte[] array, int offset, int count)
     {
-        // The caller's buffer is XORed in place, so after Write its contents are changed; writing
-        // the same array twice stores different bytes.
+        // A copy is XORed, so the caller's buffer stays as it was.
+        byte[] xorArray = (byte[])array.Clone();
         for (int i = offset; i < offset + count && i < array.Length; i++)
         {
-            array[i] = (byte)(array[i] ^ KEY);
+            xorArray[i] = (byte)(array[i] ^ KEY);
         }
 
-        base.Write(array, offset, count);
+        base.Write(xorArray, offset, count);
     }
 }
 

@@ -101,9 +101,10 @@ public class GarvitySensorManager : MonoBehaviour
             var curDetail = AppConfigManager.CurWallpaper3DData[AppConfigManager.CurSelectWallPaperID].details;
             for (int j = 0; j < curDetail.Count; j++)
             {
-                // A detail overrides the default only when its orderIndex equals this child index
-                // and offsetflag is "1".
-                if (curDetail[j].orderIndex != i || !curDetail[j].offsetflag.Equals("1"))
+                // A detail overrides the default only for the layer named by its orderIndex, and only
+                // when offsetflag is "1".
+                if (!HierarchyImages[i].name.Equals(curDetail[j].orderIndex.ToString()) ||
+                    !curDetail[j].offsetflag.Equals("1"))
                 {
                     continue;
                 }
@@ -151,25 +152,25 @@ public class GarvitySensorManager : MonoBehaviour
             return;
         }
 
-        // Tilt changes of 0.005 or less per axis are ignored to avoid jitter; the last values are
-        // still updated every frame.
+        // Tilt changes of 0.005 or less per axis are ignored to avoid jitter; only a larger change
+        // moves the target, toward which the layers ease every frame.
         if (Mathf.Abs(Input.acceleration.x - lastFrameAccelerationX) > accelerationThreshold ||
             Mathf.Abs(Input.acceleration.y - lastFrameAccelerationY) > accelerationThreshold)
         {
-            for (int i = 0; i < HierarchyImages.Length; i++)
-            {
-                // Moves a fraction of 10 * deltaTime toward the target each frame, easing toward
-                // it instead of snapping.
-                HierarchyImages[i].transform.localPosition = Vector3.Lerp(
-                    HierarchyImages[i].transform.localPosition,
-                    oriHierarchyImagePos[i] + new Vector3(Input.acceleration.x * standardStepOffsets[i].x,
-                        Input.acceleration.y * standardStepOffsets[i].y, 0),
-                    10 * Time.deltaTime);
-            }
+            lastFrameAccelerationX = Input.acceleration.x;
+            lastFrameAccelerationY = Input.acceleration.y;
         }
 
-        lastFrameAccelerationX = Input.acceleration.x;
-        lastFrameAccelerationY = Input.acceleration.y;
+        for (int i = 0; i < HierarchyImages.Length; i++)
+        {
+            // Moves a fraction of 10 * deltaTime toward the target each frame, easing toward
+            // it instead of snapping.
+            HierarchyImages[i].transform.localPosition = Vector3.Lerp(
+                HierarchyImages[i].transform.localPosition,
+                oriHierarchyImagePos[i] + new Vector3(lastFrameAccelerationX * standardStepOffsets[i].x,
+                    lastFrameAccelerationY * standardStepOffsets[i].y, 0),
+                10 * Time.deltaTime);
+        }
     }
 
     /// <summary>

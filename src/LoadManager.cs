@@ -153,9 +153,12 @@ public class LoadManager : MonoBehaviour
 
         AppConfigManager.WallPaperLoadProgress = 0;
 
-        // An empty catalogue returns with the state still Loading.
-        if (AppConfigManager.CurWallpaper3DData == null || AppConfigManager.CurWallpaper3DData.Count == 0)
+        // A catalogue without this id, empty or not pulled yet, ends the load with the loader Ready
+        // again.
+        if (AppConfigManager.CurWallpaper3DData == null || !AppConfigManager.CurWallpaper3DData.ContainsKey(id))
         {
+            curWallPaperLoadingState = WallPaperLoadingState.Ready;
+            LoadingPanel.SetActive(false);
             return;
         }
 
@@ -237,6 +240,7 @@ public class LoadManager : MonoBehaviour
         }
         catch (System.Exception e)
         {
+            UnityToAndroidMessageCentre.CallAndroidPullWallPaperListFail("");
             Debug.LogError(e.Message);
         }
     }
@@ -264,10 +268,15 @@ public class LoadManager : MonoBehaviour
     private void DownloadTextureCallBack(UnityWebRequestArgs args)
     {
         // Every callback counts down, even stale ones, so the state returns to Ready once all
-        // outstanding requests have answered.
+        // outstanding requests have answered; a stale texture is destroyed, as nothing keeps it.
         imgCount--;
         if (curWallPaperLoadingState != WallPaperLoadingState.Loading)
         {
+            if (args.result == UnityWebRequest.Result.Success)
+            {
+                Destroy((Texture2D)args.objs[0]);
+            }
+
             if (imgCount <= 0)
             {
                 curWallPaperLoadingState = WallPaperLoadingState.Ready;

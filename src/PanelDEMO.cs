@@ -177,10 +177,11 @@ public class PanelDEMO : MonoBehaviour
             }
 
             ListBtnWallPaperSelect.Clear();
+            // The list is rebuilt from the first page.
+            curPageNum = 0;
             int count = 0;
             foreach (KeyValuePair<string, Wallpaper3DData> curWallpaper3DData in AppConfigManager.CurWallpaper3DData)
             {
-                // The list is rebuilt from the first page, but curPageNum is not reset here.
                 if (++count > ONEPAGEPAPERNUM)
                 {
                     break;

@@ -4,7 +4,7 @@ public class ShowScreenSize : MonoBehaviour
 {
     void Start()
     {
-        // Width and height are joined with no separator, so 1080 by 1920 shows as "10801920".
-        this.GetComponent<UnityEngine.UI.Text>().text = Screen.width.ToString() + Screen.height.ToString();
+        // 1080 by 1920 shows as "1080x1920".
+        this.GetComponent<UnityEngine.UI.Text>().text = Screen.width.ToString() + "x" + Screen.height.ToString();
     }
 }

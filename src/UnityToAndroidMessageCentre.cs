@@ -10,8 +10,9 @@ public static class UnityToAndroidMessageCentre
     {
         try
         {
-            // Each call creates a new Java object; outside Android it throws and is only logged.
-            AndroidJavaObject ajl = new AndroidJavaObject("com.velletix.wallpaper.utils_.U3dMethodUtils");
+            // Each call creates a Java object and disposes of it on return; outside Android it throws
+            // and is only logged.
+            using AndroidJavaObject ajl = new AndroidJavaObject("com.velletix.wallpaper.utils_.U3dMethodUtils");
             ajl.Call<string>("setWallpaperLoadProgress", param);
         }
         catch (Exception e)
@@ -28,7 +29,7 @@ public static class UnityToAndroidMessageCentre
     {
         try
         {
-            AndroidJavaObject ajl = new AndroidJavaObject("com.velletix.wallpaper.utils_.U3dMethodUtils");
+            using AndroidJavaObject ajl = new AndroidJavaObject("com.velletix.wallpaper.utils_.U3dMethodUtils");
             ajl.Call<string>("u3dInitLoaded", param);
         }
         catch (Exception e)
@@ -44,7 +45,7 @@ public static class UnityToAndroidMessageCentre
     {
         try
         {
-            AndroidJavaObject ajl = new AndroidJavaObject("com.velletix.wallpaper.utils_.U3dMethodUtils");
+            using AndroidJavaObject ajl = new AndroidJavaObject("com.velletix.wallpaper.utils_.U3dMethodUtils");
             ajl.Call<string>("pullWallpaperFail", param);
         }
         catch (Exception e)
@@ -60,7 +61,7 @@ public static class UnityToAndroidMessageCentre
     {
         try
         {
-            AndroidJavaObject ajl = new AndroidJavaObject("com.velletix.wallpaper.utils_.U3dMethodUtils");
+            using AndroidJavaObject ajl = new AndroidJavaObject("com.velletix.wallpaper.utils_.U3dMethodUtils");
             ajl.Call<string>("loadWallpaperFail", param);
         }
         catch (Exception e)

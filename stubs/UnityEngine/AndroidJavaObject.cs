@@ -4,7 +4,7 @@ using System;
 
 namespace UnityEngine
 {
-    public class AndroidJavaObject
+    public class AndroidJavaObject : IDisposable
     {
         public AndroidJavaObject(string className, params object[] args)
         {
@@ -14,6 +14,10 @@ namespace UnityEngine
         {
             Console.WriteLine($"Android: {methodName}({string.Join(", ", args)})");
             return default;
+        }
+
+        public void Dispose()
+        {
         }
     }
 }

@@ -13,6 +13,8 @@ public class PlayerTests : IClassFixture<SceneFixture>
 {
     private const string LoadLake = "send LoadWallPaper " + SceneFixture.Lake + "_1080_1920";
 
+    private const string LoadForest = "send LoadWallPaper a7b3c9d1-2e4f-4a6b-8c0d-9e1f2a3b4c5d_1080_1920";
+
     private readonly SceneFixture scene;
     private readonly Transform layers;
 
@@ -67,13 +69,16 @@ public class PlayerTests : IClassFixture<SceneFixture>
     }
 
     [Fact]
-    public void LoadWallPaperRefusesAMalformedArgumentAndReportsAMissingLayer()
+    public void LoadWallPaperRefusesAMalformedArgumentOrUnknownIdAndReportsAMissingLayer()
     {
         scene.Run(LoadLake);
 
         string output = scene.Run("send LoadWallPaper nonsense");
         Assert.DoesNotContain("setWallpaperLoadProgress", output);
         Assert.Equal(3, layers.childCount);
+        Assert.False(scene.Player.LoadManager.LoadingPanel.activeSelf);
+
+        Assert.DoesNotContain("Error", scene.Run("send LoadWallPaper unknown_1080_1920"));
         Assert.False(scene.Player.LoadManager.LoadingPanel.activeSelf);
 
         Assert.Contains("Android: loadWallpaperFail()", scene.Run("send LoadWallPaper broken_1080_1920"));
@@ -103,6 +108,15 @@ public class PlayerTests : IClassFixture<SceneFixture>
 
         scene.Run("send PauseGravitySensor false");
         Assert.True(layers.GetChild(1).localPosition.x < middle.x);
+
+        // Forest Path's custom offsets belong to its layers 0 (pixelX 0.6) and 2, not to the children
+        // at those indexes: layer 3, at the back, keeps the full default 250.
+        scene.Run(LoadForest);
+        scene.Run("tilt 0 0");
+        scene.Run("wait 2");
+        scene.Run("tilt 0.6 0.6");
+        Assert.Equal(0.6f * 250 * step, layers.Find("3").localPosition.x, 3);
+        Assert.Equal(0.6f * 150 * step, layers.Find("0").localPosition.x, 3);
     }
 
     [Fact]
@@ -144,6 +158,10 @@ public class PlayerTests : IClassFixture<SceneFixture>
             scene.Run("click BtnRefresh");
             Assert.Equal(15, buttons.childCount);
             scene.Run("click BtnNextPage");
+            scene.Run("click BtnNextPage");
+            Assert.Equal(new[] { "w15", "w16" }, Enumerable.Range(0, buttons.childCount).Select(i => buttons.GetChild(i).name));
+            scene.Run("click BtnRefresh");
+            Assert.Equal(15, buttons.childCount);
             scene.Run("click BtnNextPage");
             Assert.Equal(new[] { "w15", "w16" }, Enumerable.Range(0, buttons.childCount).Select(i => buttons.GetChild(i).name));
             scene.Run("click BtnLastPage");
