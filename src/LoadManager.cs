@@ -180,11 +180,11 @@ public class LoadManager : MonoBehaviour
         imgCount = AppConfigManager.CurWallpaper3DData[id].details.Count;
 
 
-        foreach (var TextureData in AppConfigManager.CurWallpaper3DData[id].details)
+        foreach (var data in AppConfigManager.CurWallpaper3DData[id].details)
         {
             UnityWebRequestManager.GetTexture(
-                AppConfigManager.CurWallpaper3DData[id].domain + TextureData.detailUrl,
-                TextureData.orderIndex, DownloadTextureCallBack);
+                AppConfigManager.CurWallpaper3DData[id].domain + data.detailUrl,
+                data.orderIndex, DownloadTextureCallBack);
         }
     }
 
@@ -257,7 +257,7 @@ public class LoadManager : MonoBehaviour
     {
         if (tex)
         {
-            AppConfigManager.lengthWidthRatio = (float)tex.height / (float)tex.width;
+            AppConfigManager.lengthWidthRatio = (float)tex.height / tex.width;
             Debug.Log("当前壁纸长宽比为:" + AppConfigManager.lengthWidthRatio);
         }
     }
@@ -305,11 +305,11 @@ public class LoadManager : MonoBehaviour
         int id = (int)args.objs[1];
         if (texture)
         {
-            foreach (var VARIABLE in DicImage)
+            foreach (var kv in DicImage)
             {
-                if (VARIABLE.Key == id)
+                if (kv.Key == id)
                 {
-                    VARIABLE.Value.GetComponent<RawImage>().texture = texture;
+                    kv.Value.GetComponent<RawImage>().texture = texture;
                     // The layer is made 500 px wider than the screen and at least 400 px taller so
                     // the parallax shift never shows its edges; on a 1080x1920 screen with ratio
                     // 1.5 it gives 1580x2370.
@@ -324,9 +324,9 @@ public class LoadManager : MonoBehaviour
                         height = AppConfigManager.ScreenHeight + 400;
                     }
 
-                    VARIABLE.Value.GetComponent<RectTransform>().sizeDelta = new Vector2(width, height);
-                    Debug.Log(VARIABLE.Value.transform.position + " " +
-                              VARIABLE.Value.GetComponent<RectTransform>().sizeDelta);
+                    kv.Value.GetComponent<RectTransform>().sizeDelta = new Vector2(width, height);
+                    Debug.Log(kv.Value.transform.position + " " +
+                              kv.Value.GetComponent<RectTransform>().sizeDelta);
                 }
             }
 
@@ -337,7 +337,7 @@ public class LoadManager : MonoBehaviour
         int numPic = AppConfigManager.CurWallpaper3DData[AppConfigManager.CurSelectWallPaperID].details.Count;
 
         // Progress is the share of finished requests: 3 of 4 done gives 75.
-        int progress = (int)(((float)(numPic - imgCount) / (float)numPic) * 100.0f);
+        int progress = (int)(((float)(numPic - imgCount) / numPic) * 100.0f);
         AppConfigManager.WallPaperLoadProgress = progress;
         SetLoadPanelValue(progress);
 
@@ -355,12 +355,12 @@ public class LoadManager : MonoBehaviour
         if (imgCount <= 0)
         {
             curWallPaperLoadingState = WallPaperLoadingState.Success;
-            foreach (var VARIABLE in DicImage)
+            foreach (var kv in DicImage)
             {
                 // Higher orderIndex gets a lower sibling index, so it is drawn further back;
                 // negative results are held at 0.
-                int numTmp = DicImage.Count - 1 - VARIABLE.Key < 0 ? 0 : DicImage.Count - 1 - VARIABLE.Key;
-                VARIABLE.Value.transform.SetSiblingIndex(numTmp);
+                int siblingIndex = DicImage.Count - 1 - kv.Key < 0 ? 0 : DicImage.Count - 1 - kv.Key;
+                kv.Value.transform.SetSiblingIndex(siblingIndex);
             }
 
             // The layers are ordered before the sensor starts because the sensor reads ImgParent's
@@ -430,7 +430,7 @@ public class LoadManager : MonoBehaviour
         string path = Application.persistentDataPath + "/" + id + ".wallpaper";
         // Assets are read starting 13 bytes into the file, matching the 13 bytes
         // OffsetEncyptStream prepends on a single write.
-        AssetBundleCreateRequest abCreateReq = AssetBundle.LoadFromFileAsync(path, 0, System.Convert.ToUInt64(13));
+        AssetBundleCreateRequest abCreateReq = AssetBundle.LoadFromFileAsync(path, 0, 13);
         yield return abCreateReq;
 
         AssetBundleRequest loadReq = abCreateReq.assetBundle.LoadAssetAsync<GameObject>(id);
