@@ -55,8 +55,8 @@ public class GarvitySensorManager : MonoBehaviour
     {
         Messenger.AddListener<bool>(EventLogic.StartGravitySensor, StartGravitySensor);
         Messenger.AddListener<string>(EventLogic.PauseGravitySensor, PauseGravitySensor);
-        totalOffsetX = 250;
-        totalOffsetY = 200;
+        totalOffsetX = AppConfigManager.MaxHorizontalOffset;
+        totalOffsetY = AppConfigManager.MaxVerticalOffset;
     }
 
     /// <summary>
@@ -88,7 +88,7 @@ public class GarvitySensorManager : MonoBehaviour
         standardStepOffsets = new Vector2[count];
         for (int i = 0; i < count; i++)
         {
-            HierarchyImages[i] = ImgParent.GetChild(i).transform;
+            HierarchyImages[i] = ImgParent.GetChild(i);
 
             // Default offsets fall linearly with child index: with 4 layers and totalOffsetX 250,
             // the X values are 250, 187.5, 125 and 62.5.
@@ -125,7 +125,7 @@ public class GarvitySensorManager : MonoBehaviour
         oriHierarchyImagePos = new Vector3[HierarchyImages.Length];
         for (int i = 0; i < HierarchyImages.Length; i++)
         {
-            oriHierarchyImagePos[i] = HierarchyImages[i].transform.localPosition;
+            oriHierarchyImagePos[i] = HierarchyImages[i].localPosition;
         }
 
         isStartGravitySensor = true;
@@ -165,8 +165,8 @@ public class GarvitySensorManager : MonoBehaviour
         {
             // Moves a fraction of 10 * deltaTime toward the target each frame, easing toward
             // it instead of snapping.
-            HierarchyImages[i].transform.localPosition = Vector3.Lerp(
-                HierarchyImages[i].transform.localPosition,
+            HierarchyImages[i].localPosition = Vector3.Lerp(
+                HierarchyImages[i].localPosition,
                 oriHierarchyImagePos[i] + new Vector3(lastFrameAccelerationX * standardStepOffsets[i].x,
                     lastFrameAccelerationY * standardStepOffsets[i].y, 0),
                 10 * Time.deltaTime);
