@@ -341,8 +341,7 @@ public class UnityWebRequestManager
             }
             else
             {
-                AssetBundle bundle = handler.assetBundle;
-                                if (actionResult != null) actionResult(bundle);
+                if (actionResult != null) actionResult(handler.assetBundle);
             }
         }
     }
